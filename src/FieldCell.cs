@@ -40,7 +40,7 @@ namespace NorvaLia
                      position.Bottom + cell.PaddingTop,
                      position.Left + cell.PaddingLeft + width,
                      position.Bottom + cell.PaddingBottom + width),
-                    PdfAnnotation.HIGHLIGHT_PUSH);
+                    PdfAnnotation.HighlightPush);
             }
             else
             {
@@ -52,7 +52,7 @@ namespace NorvaLia
                      position.Top - cell.PaddingTop - width,
                      position.Right - cell.PaddingRight,
                      position.Top - cell.PaddingTop),
-                    PdfAnnotation.HIGHLIGHT_PUSH);
+                    PdfAnnotation.HighlightPush);
             }
             // The annotation is added on every layout call.
             writer.AddAnnotation(formField);

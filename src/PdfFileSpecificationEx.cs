@@ -52,7 +52,7 @@ namespace NorvaLia
 
             // create pdf file specification
             PdfFileSpecificationEx fs = new PdfFileSpecificationEx();
-            fs.writer = writer;
+            fs.Writer = writer;
             // The display name is encoded with Cp1252.
             fs.Put(PdfName.F, new PdfString(fileDisplay, "Cp1252"));
 
@@ -68,12 +68,12 @@ namespace NorvaLia
                 refi2 = writer.PdfIndirectReference;
                 inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 stream = new PdfStreamEx(inputStream, writer, process);
-                stream.Put(PdfName.TYPE, PdfName.EMBEDDEDFILE);
+                stream.Put(PdfName.TYPE, PdfName.Embeddedfile);
                 if (compress)
                 {
                     stream.FlateCompress();
                 }
-                stream.Put(PdfName.PARAMS, refi2);
+                stream.Put(PdfName.Params, refi2);
                 // AddToBody writes the stream, so the copy, the progress reports and any
                 // cancellation all happen here.
                 refi = (PdfIndirectReference)writer.AddToBody(stream).IndirectReference;
@@ -81,7 +81,7 @@ namespace NorvaLia
 
                 PdfDictionary param = new PdfDictionary();
                 // RawLength is the uncompressed byte count gathered while writing.
-                param.Put(PdfName.SIZE, new PdfNumber(stream.RawLength));
+                param.Put(PdfName.Size, new PdfNumber(stream.RawLength));
                 writer.AddToBody(param, refi2);
             }
             finally

@@ -12,8 +12,8 @@ namespace NorvaLia
     /// </summary>
     class PdfStreamEx : PdfStream
     {
-        internal static byte[] STARTSTREAM = DocWriter.GetISOBytes("stream\n");
-        internal static byte[] ENDSTREAM = DocWriter.GetISOBytes("\nendstream");
+        internal static byte[] STARTSTREAM = DocWriter.GetIsoBytes("stream\n");
+        internal static byte[] ENDSTREAM = DocWriter.GetIsoBytes("\nendstream");
         /// <summary>
         /// SIZESTREAM is the byte count of both keywords together.
         /// </summary>
@@ -40,22 +40,22 @@ namespace NorvaLia
         {
             // The Flate filter entry must be in the dictionary before SuperToPdf writes it, which
             // happens before any data.
-            if (inputStream != null && compressed)
+            if (InputStream != null && Compressed)
             {
-                Put(PdfName.FILTER, PdfName.FLATEDECODE);
+                Put(PdfName.Filter, PdfName.Flatedecode);
             }
             PdfEncryption crypto = null;
             if (crypto != null)
             {
-                PdfObject filter = Get(PdfName.FILTER);
+                PdfObject filter = Get(PdfName.Filter);
                 if (filter != null)
                 {
-                    if (PdfName.CRYPT.Equals(filter))
+                    if (PdfName.Crypt.Equals(filter))
                         crypto = null;
                     else if (filter.IsArray())
                     {
-                        ArrayList a = ((PdfArray)filter).ArrayList;
-                        if (a.Count > 0 && PdfName.CRYPT.Equals(a[0]))
+                        System.Collections.Generic.IList<PdfObject> a = ((PdfArray)filter).ArrayList;
+                        if (a.Count > 0 && PdfName.Crypt.Equals(a[0]))
                             crypto = null;
                     }
                 }
@@ -73,7 +73,7 @@ namespace NorvaLia
             // The data must sit between the "stream" and "endstream" keywords, after the
             // dictionary.
             os.Write(STARTSTREAM, 0, STARTSTREAM.Length);
-            if (inputStream != null)
+            if (InputStream != null)
             {
                 // rawLength counts input bytes before compression, and the file specification
                 // reads it afterwards as the file size.
@@ -87,7 +87,7 @@ namespace NorvaLia
                     ose = crypto.GetEncryptionStream(fout);
                     fout = ose;
                 }
-                if (compressed)
+                if (Compressed)
                 {
                     def = new System.util.zlib.ZDeflaterOutputStream(fout);
                     fout = def;
@@ -95,7 +95,7 @@ namespace NorvaLia
                 byte[] buf = new byte[67072];
                 while (true)
                 {                    
-                    int n = inputStream.Read(buf, 0, buf.Length);
+                    int n = InputStream.Read(buf, 0, buf.Length);
                     if (n <= 0)
                         break;
                     fout.Write(buf, 0, n);
@@ -115,27 +115,27 @@ namespace NorvaLia
                 if (ose != null)
                     ose.Finish();
                 // The written length, after compression, becomes the stream's Length.
-                inputStreamLength = (int)osc.Counter;
+                InputStreamLength = (int)osc.Counter;
             }
             else
             {
                 if (crypto != null)
                 {
                     byte[] b;
-                    if (streamBytes != null)
+                    if (StreamBytes != null)
                     {
-                        b = crypto.EncryptByteArray(streamBytes.ToArray());
+                        b = crypto.EncryptByteArray(StreamBytes.ToArray());
                     }
                     else
                     {
-                        b = crypto.EncryptByteArray(bytes);
+                        b = crypto.EncryptByteArray(Bytes);
                     }
                     os.Write(b, 0, b.Length);
                 }
-                else if (streamBytes != null)
-                    streamBytes.WriteTo(os);
+                else if (StreamBytes != null)
+                    StreamBytes.WriteTo(os);
                 else
-                    os.Write(bytes, 0, bytes.Length);
+                    os.Write(Bytes, 0, Bytes.Length);
             }
             os.Write(ENDSTREAM, 0, ENDSTREAM.Length);
         }

@@ -354,7 +354,7 @@ namespace NorvaLia
             var cell = new PdfPCell();
             // Square button a little larger than the text. The default size of 11 gives 14 points.
             int filed_size = _fontSize + 3;
-            var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookDocket : Resources.PlayButton, Color.WHITE);
+            var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookDocket : Resources.PlayButton);
             if (!_movieAbsent)
             {
                 /* Described as Button */
@@ -373,7 +373,7 @@ namespace NorvaLia
                 cell.AddElement(new Chunk(imageBook, 0, 5));
             }
             _buttonNumber++;
-            cell.Border = PdfRectangle.NO_BORDER;
+            cell.Border = Rectangle.NO_BORDER;
             cell.MinimumHeight = filed_size;
             table.AddCell(cell);
             // _buttonNumber has already been incremented here, so the destination uses the next
@@ -434,13 +434,13 @@ namespace NorvaLia
             table.SetWidths(new[] { 10, 260 });
             var cell = new PdfPCell();
             int filed_size = _fontSize + 3;
-            var imageAtt = Image.GetInstance(Resources.BookAttach, Color.WHITE);
+            var imageAtt = Image.GetInstance(Resources.BookAttach);
             var pb = new PushbuttonField(writer, new Rectangle(0, 0, filed_size, filed_size), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageAtt };
             var btn = pb.Field;
             btn.Action = PdfAction.JavaScript(string.Format(Resources.ScriptAttach, internalName), writer);
             cell.CellEvent = new FieldCell(btn, filed_size, writer, false);
             cell.VerticalAlignment = Element.ALIGN_BOTTOM;
-            cell.Border = PdfRectangle.NO_BORDER;
+            cell.Border = Rectangle.NO_BORDER;
             cell.MinimumHeight = filed_size;
             table.AddCell(cell);
 
@@ -474,7 +474,7 @@ namespace NorvaLia
         {
             var cell = new PdfPCell();
             int filed_size = _fontSize + 3;
-            var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookManual : Resources.PlayButton, Color.WHITE);
+            var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookManual : Resources.PlayButton);
             if (!_movieAbsent)
             {
                 /* Described as Button */
@@ -491,7 +491,7 @@ namespace NorvaLia
                 cell.AddElement(new Chunk(imageBook, 0, 5));
             }
             _buttonNumber++;
-            cell.Border = PdfRectangle.NO_BORDER;
+            cell.Border = Rectangle.NO_BORDER;
             cell.MinimumHeight = filed_size;
             table.AddCell(cell);
 
@@ -518,7 +518,7 @@ namespace NorvaLia
             var rend = new PdfRendition(file, fs, mimeType);
             rend.Put(PdfName.N, new PdfString(file));
             var _ref = writer.AddToBody(rend).IndirectReference;
-            ann.Put(PdfName.S, PdfName.RENDITION);
+            ann.Put(PdfName.S, PdfName.Rendition);
             ann.Put(PdfName.R, _ref);
             // In the PDF rendition model, OP 0 plays R in the annotation given by AN and stops any
             // clip already playing there.
@@ -532,10 +532,10 @@ namespace NorvaLia
         public PdfAnnotation CreateScreen(PdfWriter writer, Rectangle rect, string clipTitle, PdfFileSpecification fs, string mimeType, bool playOnDisplay)
         {
             var scr = new PdfAnnotation(writer, rect);
-            scr.Put(PdfName.SUBTYPE, PdfName.SCREEN);
+            scr.Put(PdfName.Subtype, PdfName.Screen);
             // Hidden plus Print gives 6. The screen carries no visible frame on the page.
             scr.Put(PdfName.F, new PdfNumber(PdfAnnotation.FLAGS_HIDDEN + PdfAnnotation.FLAGS_PRINT));
-            scr.Put(PdfName.TYPE, PdfName.ANNOT);
+            scr.Put(PdfName.TYPE, PdfName.Annot);
             scr.SetPage();
             // The annotation reference is taken before the action is built, so the action's AN
             // entry can point back to this screen.

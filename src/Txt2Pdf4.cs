@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Imaging;
 
 using iTextSharp.text.pdf;
 using iTextSharp.text;
