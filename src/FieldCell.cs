@@ -37,7 +37,7 @@ namespace NorvaLia
             {
                 formField.SetWidget(new Rectangle(
                      position.Left + cell.PaddingLeft,
-                     position.Bottom + cell.PaddingTop,
+                     position.Bottom + cell.PaddingBottom,
                      position.Left + cell.PaddingLeft + width,
                      position.Bottom + cell.PaddingBottom + width),
                     PdfAnnotation.HighlightPush);
