@@ -14,7 +14,7 @@ namespace NorvaLia
         {
             // Each exception type sets its own HResult, so callers can tell parse, PDF and RTF
             // failures apart by the code alone.
-            base.HResult = -536870908;
+            base.HResult = (int)PdfError.pdfErrorParse;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace NorvaLia
         public TxtParseException(String message)
             : base(message)
         {
-            base.HResult = -536870908;
+            base.HResult = (int)PdfError.pdfErrorParse;
         }
     }
 
@@ -42,7 +42,7 @@ namespace NorvaLia
       {
           // ex must not be null, because ex.Message is read before the base constructor runs. The
           // iTextSharp exception is kept as InnerException.
-          base.HResult = -536870907;
+          base.HResult = (int)PdfError.pdfErrorCreatePDF;
       }
     }
 
@@ -58,7 +58,7 @@ namespace NorvaLia
       public RtfException(String message)
           : base(message)
       {
-          base.HResult = -536870906;
+          base.HResult = (int)PdfError.pdfErrorParseRTF;
       }
     }
 }

@@ -137,7 +137,7 @@ namespace NorvaLia
 
             // Custom HRESULTs 0xE0000001 and 0xE0000002.
             if (!File.Exists(txtFile))
-                throw new COMException(string.Format(Resources.ErrorTextFileNotExists, txtFile), -536870911);
+                throw new COMException(string.Format(Resources.ErrorTextFileNotExists, txtFile), (int)PdfError.pdfErrorSourceNotExists);
 
             // Reset on every call because one instance can convert several files.
             _movieAbsent = true;
@@ -148,7 +148,7 @@ namespace NorvaLia
                 // Only an embedded movie must exist on disk. An external path is written as a URL
                 // file spec without checking it.
                 if (isMovieInside && !File.Exists(wmFile))
-                    throw new COMException(string.Format(Resources.ErrorMediaFileNotExists, wmFile), -536870910);
+                    throw new COMException(string.Format(Resources.ErrorMediaFileNotExists, wmFile), (int)PdfError.pdfErrorWmNotExists);
             }
 
             // Forces a dot decimal separator so that TotalSeconds in the player script is written
