@@ -324,7 +324,7 @@ namespace NorvaLia
                     {
                         _table = new PdfPTable(3);
                         _table.DefaultCell.BorderWidth = 0;
-                        _table.HorizontalAlignment = 0;
+                        _table.HorizontalAlignment = Element.ALIGN_LEFT;
                         _table.SpacingBefore = 10;
                         // Relative widths for icon, time and text. The text gets 200 of 260 parts,
                         // about 77 percent.
@@ -349,7 +349,7 @@ namespace NorvaLia
         {
             var table = new PdfPTable(2);
             table.DefaultCell.BorderWidth = 0;
-            table.HorizontalAlignment = 0;
+            table.HorizontalAlignment = Element.ALIGN_LEFT;
             table.SpacingBefore = 10;
             table.SetWidths(new[] { 10, 260 });
             var cell = new PdfPCell();
@@ -385,7 +385,7 @@ namespace NorvaLia
             var chunk = new Chunk(docket.TimeText, _font);
             chunk.SetLocalDestination(dest);
 
-            table.DefaultCell.HorizontalAlignment = 0;
+            table.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
             table.AddCell(new Phrase(chunk));
             doc.Add(table);
 
@@ -430,7 +430,7 @@ namespace NorvaLia
             _attachNumber++;
             var table = new PdfPTable(2);
             table.DefaultCell.BorderWidth = 0;
-            table.HorizontalAlignment = 0;
+            table.HorizontalAlignment = Element.ALIGN_LEFT;
             table.SpacingBefore = 10;
             table.SetWidths(new[] { 10, 260 });
             var cell = new PdfPCell();
@@ -447,7 +447,7 @@ namespace NorvaLia
 
             var chunk = new Chunk(attach.Note, _font);
 
-            table.DefaultCell.HorizontalAlignment = 0;
+            table.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
             table.AddCell(new Phrase(chunk));
             doc.Add(table);
             _buttonNumber++;
@@ -497,7 +497,7 @@ namespace NorvaLia
             table.AddCell(cell);
 
             var timep = new Phrase(bookmark.TimeText, _font);
-            table.DefaultCell.HorizontalAlignment = 0;
+            table.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
             table.AddCell(timep);
 
             var phrase = new Phrase();
@@ -508,7 +508,7 @@ namespace NorvaLia
             }
             var mess = new Chunk(bookmark.Note, _font);
             phrase.Add(mess);
-            table.DefaultCell.HorizontalAlignment = 0;
+            table.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
             table.AddCell(phrase);
         }
 
