@@ -76,7 +76,7 @@ namespace NorvaLia
                 stream.Put(PdfName.Params, refi2);
                 // AddToBody writes the stream, so the copy, the progress reports and any
                 // cancellation all happen here.
-                refi = (PdfIndirectReference)writer.AddToBody(stream).IndirectReference;
+                refi = writer.AddToBody(stream).IndirectReference;
                 stream.WriteLength();
 
                 PdfDictionary param = new PdfDictionary();

@@ -595,7 +595,7 @@ namespace NorvaLia
             // The directory above the system folder. With C:\Windows\System32 this gives
             // C:\Windows\Fonts\tahoma.ttf.
             var filePath = @"Fonts\" + strFont;
-            var fontFamily = bold ? @"Helvetica" : @"Helvetica";
+            var fontFamily = @"Helvetica";
             var fontStyle = bold ? Font.BOLD : Font.NORMAL;
             try
             {
@@ -604,8 +604,7 @@ namespace NorvaLia
                 return FontFactory.GetFont(Path.Combine(Path.GetDirectoryName(Environment.SystemDirectory), filePath), BaseFont.IDENTITY_H, true, _fontSize, fontStyle);
             }
             catch (Exception) { }
-            // Used when the font file cannot be loaded. Both branches above name Helvetica, and
-            // the style alone sets bold.
+            // Used when the font file cannot be loaded. The style alone sets bold.
             return FontFactory.GetFont(fontFamily, BaseFont.IDENTITY_H, true, _fontSize, fontStyle);
         }
 

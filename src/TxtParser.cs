@@ -77,7 +77,6 @@ namespace NorvaLia
             TxtParserLexType lastToken = TxtParserLexType.FileNote;
             using (System.IO.StreamReader streamReader = new System.IO.StreamReader(filename, _encoding))
             {
-                num = 0;
                 this._value = string.Empty;
                 try
                 {
