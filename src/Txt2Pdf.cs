@@ -354,16 +354,16 @@ namespace NorvaLia
             table.SetWidths(new[] { 10, 260 });
             var cell = new PdfPCell();
             // Square button a little larger than the text. The default size of 11 gives 14 points.
-            int filed_size = _fontSize + 3;
+            int fieldSize = _fontSize + 3;
             var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookDocket : Resources.PlayButton);
             if (!_movieAbsent)
             {
                 /* Described as Button */
-                var pb = new PushbuttonField(writer, new Rectangle(0, 0, filed_size, filed_size), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageBook };
+                var pb = new PushbuttonField(writer, new Rectangle(0, 0, fieldSize, fieldSize), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageBook };
                 var btn = pb.Field;
                 // For audio the height is passed as 1, so the player area collapses to a strip.
                 btn.Action = PdfAction.JavaScript(CreateJavaScript(docket.Time, _mediaWidth, _isAudio ? 1 : _mediaHeight), writer);
-                cell.CellEvent = new FieldCell(btn, filed_size, writer, false);
+                cell.CellEvent = new FieldCell(btn, fieldSize, writer, false);
                 cell.VerticalAlignment = Element.ALIGN_BOTTOM;
             }
             else
@@ -375,7 +375,7 @@ namespace NorvaLia
             }
             _buttonNumber++;
             cell.Border = Rectangle.NO_BORDER;
-            cell.MinimumHeight = filed_size;
+            cell.MinimumHeight = fieldSize;
             table.AddCell(cell);
             // _buttonNumber has already been incremented here, so the destination uses the next
             // number. The first docket gets the button "button0" and the destination "Docket1".
@@ -434,15 +434,15 @@ namespace NorvaLia
             table.SpacingBefore = 10;
             table.SetWidths(new[] { 10, 260 });
             var cell = new PdfPCell();
-            int filed_size = _fontSize + 3;
+            int fieldSize = _fontSize + 3;
             var imageAtt = Image.GetInstance(Resources.BookAttach);
-            var pb = new PushbuttonField(writer, new Rectangle(0, 0, filed_size, filed_size), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageAtt };
+            var pb = new PushbuttonField(writer, new Rectangle(0, 0, fieldSize, fieldSize), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageAtt };
             var btn = pb.Field;
             btn.Action = PdfAction.JavaScript(string.Format(Resources.ScriptAttach, internalName), writer);
-            cell.CellEvent = new FieldCell(btn, filed_size, writer, false);
+            cell.CellEvent = new FieldCell(btn, fieldSize, writer, false);
             cell.VerticalAlignment = Element.ALIGN_BOTTOM;
             cell.Border = Rectangle.NO_BORDER;
-            cell.MinimumHeight = filed_size;
+            cell.MinimumHeight = fieldSize;
             table.AddCell(cell);
 
             var chunk = new Chunk(attach.Note, _font);
@@ -474,15 +474,15 @@ namespace NorvaLia
         private void AddLine(PdfPTable table, PdfWriter writer, ManualBookmark bookmark)
         {
             var cell = new PdfPCell();
-            int filed_size = _fontSize + 3;
+            int fieldSize = _fontSize + 3;
             var imageBook = Image.GetInstance(_movieAbsent ? Resources.BookManual : Resources.PlayButton);
             if (!_movieAbsent)
             {
                 /* Described as Button */
-                var pb = new PushbuttonField(writer, new Rectangle(0, 0, filed_size, filed_size), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageBook };
+                var pb = new PushbuttonField(writer, new Rectangle(0, 0, fieldSize, fieldSize), "button" + _buttonNumber.ToString()) { FontSize = 0, Layout = PushbuttonField.LAYOUT_ICON_ONLY, Image = imageBook };
                 var btn = pb.Field;
                 btn.Action = PdfAction.JavaScript(CreateJavaScript(bookmark.Time, _mediaWidth, _isAudio ? 1 : _mediaHeight), writer);
-                cell.CellEvent = new FieldCell(btn, filed_size, writer, false);
+                cell.CellEvent = new FieldCell(btn, fieldSize, writer, false);
                 cell.VerticalAlignment = Element.ALIGN_BOTTOM;
             }
             else
@@ -493,7 +493,7 @@ namespace NorvaLia
             }
             _buttonNumber++;
             cell.Border = Rectangle.NO_BORDER;
-            cell.MinimumHeight = filed_size;
+            cell.MinimumHeight = fieldSize;
             table.AddCell(cell);
 
             var timep = new Phrase(bookmark.TimeText, _font);
@@ -503,11 +503,11 @@ namespace NorvaLia
             var phrase = new Phrase();
             if (bookmark.Speaker.Length != 0)
             {
-                var speake = new Chunk(bookmark.Speaker + ":", _fontBold);
-                phrase.Add(speake);
+                var speaker = new Chunk(bookmark.Speaker + ":", _fontBold);
+                phrase.Add(speaker);
             }
-            var mess = new Chunk(bookmark.Note, _font);
-            phrase.Add(mess);
+            var note = new Chunk(bookmark.Note, _font);
+            phrase.Add(note);
             table.DefaultCell.HorizontalAlignment = Element.ALIGN_LEFT;
             table.AddCell(phrase);
         }
@@ -515,18 +515,18 @@ namespace NorvaLia
         [ComVisible(false)]
         public PdfAction Rendition(PdfWriter writer, string file, PdfFileSpecification fs, string mimeType, PdfIndirectReference refi)
         {
-            var ann = new PdfAction();
+            var action = new PdfAction();
             var rend = new PdfRendition(file, fs, mimeType);
             rend.Put(PdfName.N, new PdfString(file));
-            var _ref = writer.AddToBody(rend).IndirectReference;
-            ann.Put(PdfName.S, PdfName.Rendition);
-            ann.Put(PdfName.R, _ref);
+            var renditionRef = writer.AddToBody(rend).IndirectReference;
+            action.Put(PdfName.S, PdfName.Rendition);
+            action.Put(PdfName.R, renditionRef);
             // In the PDF rendition model, OP 0 plays R in the annotation given by AN and stops any
             // clip already playing there.
-            ann.Put(new PdfName("OP"), new PdfNumber(0));
-            ann.Put(new PdfName("AN"), refi);
-            writer.AddRenditionName(file, _ref);
-            return ann;
+            action.Put(new PdfName("OP"), new PdfNumber(0));
+            action.Put(new PdfName("AN"), refi);
+            writer.AddRenditionName(file, renditionRef);
+            return action;
         }
 
         [ComVisible(false)]
@@ -541,9 +541,9 @@ namespace NorvaLia
             // The annotation reference is taken before the action is built, so the action's AN
             // entry can point back to this screen.
             var piref = scr.IndirectReference;
-            var ann = Rendition(writer, clipTitle, fs, mimeType, piref);
-            var _ref = writer.AddToBody(ann).IndirectReference;
-            scr.Put(PdfName.A, _ref);
+            var action = Rendition(writer, clipTitle, fs, mimeType, piref);
+            var actionRef = writer.AddToBody(action).IndirectReference;
+            scr.Put(PdfName.A, actionRef);
             return scr;
         }
 
