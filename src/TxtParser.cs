@@ -71,7 +71,7 @@ namespace NorvaLia
 
         public void Parse(string filename)
         {
-            int num = 0;
+            int lineNumber = 0;
             // Starting as FileNote means text before any marker accumulates into Value as a file
             // note.
             TxtParserLexType lastToken = TxtParserLexType.FileNote;
@@ -82,15 +82,15 @@ namespace NorvaLia
                 {
                     while (!streamReader.EndOfStream)
                     {
-                        string text = streamReader.ReadLine();
-                        num++;
+                        string line = streamReader.ReadLine();
+                        lineNumber++;
                         // Force tells the section parser that this line opened the section, so it
                         // can tell a first line from a continuation.
                         bool force = false;
-                        if (text.Length > 0)
+                        if (line.Length > 0)
                         {
                             force = true;
-                            switch (text[0])
+                            switch (line[0])
                             {
                                 case '\u0001':
                                     break;
@@ -128,7 +128,7 @@ namespace NorvaLia
                                     break;
                             }
                         }
-                        string text2 = text.TrimStart(new char[]
+                        string trimmedLine = line.TrimStart(new char[]
 					{
 						'\u0001',
 						'\u0002',
@@ -141,21 +141,21 @@ namespace NorvaLia
                             case TxtParserLexType.FileNote:
                                 // File notes keep the untrimmed line, so any leading marker
                                 // characters stay in the text.
-                                this._value = this._value + text + "\n";
+                                this._value = this._value + line + "\n";
                                 break;
                             case TxtParserLexType.Docket:
-                                this._docket.Parse(text2, force);
+                                this._docket.Parse(trimmedLine, force);
                                 break;
                             case TxtParserLexType.Bookmark:
-                                this._bookmark.Parse(text2, force);
+                                this._bookmark.Parse(trimmedLine, force);
                                 break;
                             case TxtParserLexType.Date:
                                 // Assignment rather than append: only the latest date line is kept
                                 // in Value.
-                                this._value = text2 + "\n";
+                                this._value = trimmedLine + "\n";
                                 break;
                             case TxtParserLexType.FileAttachment:
-                                this._attach.Parse(text2);
+                                this._attach.Parse(trimmedLine);
                                 break;
                         }
                     }
@@ -167,7 +167,7 @@ namespace NorvaLia
                 {
                     // Wraps any failure with the 1-based number of the line being read, e.g. "
                     // Line Number: 7".
-                    throw new System.Exception(ex.Message + " Line Number: " + num, ex);
+                    throw new System.Exception(ex.Message + " Line Number: " + lineNumber, ex);
                 }
             }
         }
