@@ -465,6 +465,8 @@ namespace NorvaLia
             {
                 var pfs = PdfFileSpecificationEx.FileEmbedded(this, writer, fa.FilePath, fa.FileName, true);
                 pfs.AddDescription(fa.Note, true);
+                // Taking the reference writes the specification now, with the note as its
+                // description, which AddFileAttachment would otherwise set to the internal name.
                 var r = pfs.Reference;
                 writer.AddFileAttachment(fa.InternalName, pfs);
             }
